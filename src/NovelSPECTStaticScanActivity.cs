@@ -211,8 +211,8 @@ namespace NovelSPECTStaticScanActivityNS
         {
             base.OnAcqStateChanged(oldState, newState);
 
-            // A failure in the DICOM save or in AftAcqStateChanged is only logged, not rethrown,
-            // and a save failure skips AftAcqStateChanged.
+            // A failure in the DICOM save is logged and reported to the user like a false result
+            // in SaveDICOMFile; AftAcqStateChanged runs either way.
             try
             {
                 // Images are written only on entry into the Save state.
@@ -220,14 +220,15 @@ namespace NovelSPECTStaticScanActivityNS
                 {
                     SaveDICOMFile();
                 }
-
-                base.AftAcqStateChanged(newState);
             }
             catch (System.Exception ex)
             {
                 NovelLog.WriteLog(Log4NetLevel.ERROR, "NovelMedicalStation", "NovelSPECTStaticScanActivity",
                                   "Save DICOM file failed, error: {0}", ex.Message);
+                System.Windows.MessageBox.Show("保存图像失败！", "", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
             }
+
+            base.AftAcqStateChanged(newState);
         }
 
         public override void SaveDICOMFile()
