@@ -240,11 +240,11 @@ namespace NovelSPECTStaticScanActivityNS
             if (_CurrentScanParam != null)
             {
                 string guidStr = _CurrentScanParam.NCmdUID.ToString();
-                string PathlocalPath = NetworkConnection.GetServerPath();
+                string strServerPath = NetworkConnection.GetServerPath();
 
                 // For server path S and command UID U this gives S\U\Acquired; a trailing
                 // backslash on S gives a doubled separator.
-                strImageDir = PathlocalPath + "\\" + guidStr + "\\Acquired";
+                strImageDir = strServerPath + "\\" + guidStr + "\\Acquired";
 
                 NovelDBDefine.DTO.Scan.RegisterDTO novelRegist = null;
                 // Registration data is taken only from the first inputer, and only when its source
