@@ -114,9 +114,7 @@ namespace NovelSPECTStaticScanActivityNS
             // time it is built.
             ConfigAcqParm();
 
-            bool isOK = NovelSPECTAcqParamHelper.Instance.SetStaticAcqParam(SPECTScanParam, ref acqParam);
-
-            return isOK;
+            return NovelSPECTAcqParamHelper.Instance.SetStaticAcqParam(SPECTScanParam, ref acqParam);
         }
         #endregion
         /// <summary>
