@@ -43,7 +43,7 @@ namespace NovelSPECTStaticScanActivityNS
         public string SPECTAcpDet2TotalCount { get; set; }
         public string SPECTAcpDet2CountRate { get; set; }
 
-        public NovelImageObjectNS.NovelInstance[] ListInstance
+        public NovelInstance[] ListInstance
         {
             get { return m_listInstance; }
             set {  }
@@ -120,7 +120,7 @@ namespace NovelSPECTStaticScanActivityNS
         /// <summary>
         /// 绑定数据集
         /// </summary>
-        public new event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public new event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// 消息
@@ -155,10 +155,10 @@ namespace NovelSPECTStaticScanActivityNS
 
             // The file is named by ActivityUID; if it is missing, the current parameters and
             // panels are left as they are.
-            String strParamFileFullPath = System.IO.Path.Combine(strParamFolderPath, ActivityUID + ".xml");
+            String strParamFileFullPath = Path.Combine(strParamFolderPath, ActivityUID + ".xml");
             if (File.Exists(strParamFileFullPath))
             {
-                NovelSPECTAcqDefine.xml_serializer_manager serializer = new xml_serializer_manager();
+                xml_serializer_manager serializer = new xml_serializer_manager();
                 // The file must hold a NovelStaticScanParam; if it deserializes to another type,
                 // the as-cast leaves SPECTScanParam null.
                 SPECTScanParam = serializer.deserialize_from_xml(strParamFileFullPath, typeof(NovelStaticScanParam)) as NovelStaticScanParam;
@@ -183,7 +183,7 @@ namespace NovelSPECTStaticScanActivityNS
             base.SaveActivityParam(strParamFolderPath);
 
             String strParamFileFullPath = Path.Combine(strParamFolderPath, ActivityUID + ".xml");
-            NovelSPECTAcqDefine.xml_serializer_manager serializer = new xml_serializer_manager();
+            xml_serializer_manager serializer = new xml_serializer_manager();
             // Unlike ConfigAcqParm, the activity and series names are not refreshed before saving,
             // so the file holds whatever names the general section already had.
             if (SPECTScanParam.detectorImageParam == null)
@@ -219,11 +219,11 @@ namespace NovelSPECTStaticScanActivityNS
                     SaveDICOMFile();
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 NovelLog.WriteLog(Log4NetLevel.ERROR, "NovelMedicalStation", "NovelSPECTStaticScanActivity",
                                   "Save DICOM file failed, error: {0}", ex.Message);
-                System.Windows.MessageBox.Show("保存图像失败！", "", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("保存图像失败！", "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             base.AftAcqStateChanged(newState);
@@ -285,7 +285,7 @@ namespace NovelSPECTStaticScanActivityNS
                 // retried.
                 if (!NovelSPECTSaveDICOMParamHelper.Instance.SetSaveDICOMParam<NovelStaticScanParam>(SPECTScanParam, m_novelSPECTDICOMInfo))
                 {
-                    System.Windows.MessageBox.Show("保存图像失败！", "", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("保存图像失败！", "", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }
