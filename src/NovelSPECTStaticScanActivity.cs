@@ -120,7 +120,7 @@ namespace NovelSPECTStaticScanActivityNS
         /// <summary>
         /// 绑定数据集
         /// </summary>
-        public new event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// 消息
