@@ -315,9 +315,7 @@ namespace NovelSPECTStaticScanActivityNS
                 }
                 
 
-                // CheckInfo is cast directly to CheckInfoEntity, so any other CheckInfo type
-                // throws InvalidCastException here instead of skipping the operator.
-                string oper = ((NovelDBDefine.ScanDB.CheckInfoEntity)novelRegist.CheckInfo).OperateDoctorName;
+                string oper = novelRegist.CheckInfo.OperateDoctorName;
                 // An empty or null operator name leaves the operator already in the panel
                 // unchanged.
                 if (!String.IsNullOrEmpty(oper))
